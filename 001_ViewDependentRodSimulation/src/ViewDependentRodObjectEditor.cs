@@ -19,6 +19,15 @@ namespace ViewDependentRodSimulation
         {
             DrawDefaultInspector();
 
+            //Initialize
+            if (GUILayout.Button("Initialize"))
+            {
+                foreach (var o in targets)
+                {
+                    var target = (ViewDependentRodObject)o;
+                    target.InitializeEditor();
+                } // end foreach
+            }
             //Pose Delete
             if (GUILayout.Button("Delete Pose"))
             {
