@@ -9,6 +9,7 @@ namespace ViewDependentRodSimulation {
 /// </summary>
 [Serializable]
 public class Cluster {
+    [SerializeField]
     private RodObject rod;
     public List<int> particleIndices = new List<int>();
     public Vector3 c; // current centre of mass

@@ -9,7 +9,9 @@ namespace ViewDependentRodSimulation {
 /// </summary>
 [Serializable]
 public class ViewDependenceManager {
+    [SerializeField]
     private List<Vector3> keyDirections = new List<Vector3>();
+    [SerializeField]
     private List<float> keyScales = new List<float>();
 
     public int nKeyDirections {
