@@ -38,21 +38,27 @@ public class PhysicsTests {
     }
 
     [Fact]
-    public void APushedEarSettlesBackToItsShapeAndItsTransformsFollow() {
+    public void APushedEarSpringsBackByShapeMatchingAndItsTransformsFollow() {
         var scene = Scene.Build();
         scene.bunny.GetComponent<BigBuckBunnyBehavior>().amplitude = 0;
+        scene.engine.gravity = 0;
         scene.Inspector("Initialize");
+        for (int i = 1; i < Scene.ParticleCount; ++i) {
+            scene.ear.animParticles[i].effect = 0;
+        }
         Host.Play(1);
         var tip = scene.ear.particles[Scene.ParticleCount - 1];
         tip.v = new Vector3(0, 0, 2);
-        float maxSway = 0;
-        for (int frame = 0; frame < 10; ++frame) {
+        float maxBend = 0;
+        for (int frame = 0; frame < 150; ++frame) {
             Host.Play(1);
-            maxSway = Math.Max(maxSway, tip.transform.position.z);
+            maxBend = Math.Max(maxBend, tip.transform.position.z);
+            Assert.True((tip.x - tip.transform.position).magnitude < 1e-5f);
+            // Held only by its root, the ear keeps standing.
+            Assert.True(tip.x.y > 1.45f);
         }
-        Assert.True(maxSway > 0.03f);
-        Host.Play(100);
-        Assert.True((tip.transform.position - new Vector3(0, 1.8f, 0)).magnitude < 0.005f);
+        Assert.True(maxBend > 0.3f);
+        Assert.True(tip.x.z < -0.1f);
     }
 
     [Fact]
