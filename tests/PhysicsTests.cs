@@ -62,6 +62,24 @@ public class PhysicsTests {
     }
 
     [Fact]
+    public void GravityBendsAnEarStickingOutSidewaysUnlessItIsOff() {
+        foreach (bool useGravity in new[] { true, false }) {
+            var scene = Scene.Build();
+            scene.bunny.GetComponent<BigBuckBunnyBehavior>().amplitude = 0;
+            scene.bunny.transform.rotation = Quaternion.AngleAxis(90, new Vector3(1, 0, 0));
+            scene.Inspector("Initialize");
+            scene.ear.useGravity = useGravity;
+            for (int i = 1; i < Scene.ParticleCount; ++i) {
+                scene.ear.animParticles[i].effect = 0;
+            }
+            Host.Play(50);
+            var tip = scene.ear.particles[Scene.ParticleCount - 1];
+            float drop = tip.x0.y - tip.x.y;
+            Assert.True(useGravity ? drop > 0.05f : Math.Abs(drop) < 0.001f, "drop " + drop);
+        }
+    }
+
+    [Fact]
     public void JacobiGivesEigenvaluesAndEigenvectorsOfASymmetricMatrix() {
         var a = Matrix3x3.zero;
         a.m00 = 2; a.m01 = 1; a.m10 = 1; a.m11 = 2; a.m22 = 5; a.m02 = a.m20 = 0.5f;
