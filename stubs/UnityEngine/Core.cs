@@ -31,10 +31,7 @@ public class Component : Object {
     }
 }
 
-public class Behaviour : Component {
-}
-
-public class MonoBehaviour : Behaviour {
+public class MonoBehaviour : Component {
 }
 
 public class GameObject : Object {
@@ -127,7 +124,7 @@ public class Transform : Component, IEnumerable {
 /// <summary>
 /// A camera's view parameters; it looks along its transform's +z. Nothing is rendered.
 /// </summary>
-public class Camera : Behaviour {
+public class Camera : Component {
     /// <summary>The scene view's camera while the editor draws; set by the host.</summary>
     public static Camera current;
     public float fov = 60;

@@ -44,25 +44,11 @@ public class GUIStyle {
 }
 
 public class RectOffset {
-    public int left, right, top, bottom;
-
-    public RectOffset(int left, int right, int top, int bottom) {
-        this.left = left;
-        this.right = right;
-        this.top = top;
-        this.bottom = bottom;
-    }
+    public RectOffset(int left, int right, int top, int bottom) { }
 }
 
 public struct Rect {
-    public float x, y, width, height;
-
-    public Rect(float x, float y, float width, float height) {
-        this.x = x;
-        this.y = y;
-        this.width = width;
-        this.height = height;
-    }
+    public Rect(float x, float y, float width, float height) { }
 }
 
 public class GUILayoutOption {

@@ -10,7 +10,7 @@ public class AnimatedParticle : MonoBehaviour {
     /// <summary>
     /// How strongly the particle is pulled onto its blended pose, 0 to 1.
     /// </summary>
-    public float effect = 0.1f;
+    public float effect;
     public List<Vector3> positions;
     public List<Quaternion> rotations;
     private SuppressedRodObject rod;
