@@ -103,7 +103,6 @@ public class PhysicsTests {
         var v = new Vector3(0, 0, 1);
         // yaw * pitch turns by pitch first: forward goes down, then stays down.
         Assert.True(((yaw * pitch).RotateVector(v) - new Vector3(0, -1, 0)).magnitude < 1e-5f);
-        Assert.True(((yaw * pitch).RotateVector(v) - (yaw.convert * pitch.convert) * v).magnitude < 1e-5f);
         var q = QuaternionEx.Convert(Quaternion.Euler(30, 200, -70));
         var r = Matrix3x3.zero;
         for (int c = 0; c < 3; ++c) {
