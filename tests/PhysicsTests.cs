@@ -35,6 +35,17 @@ public class PhysicsTests {
         // The root is held at its place on the swinging head.
         var root = scene.ear.particles[0];
         Assert.True((root.x - scene.ear.transform.TransformPoint(Vector3.zero)).magnitude < 0.01f);
+
+        // Turned half round, the swaying ear spins no faster than the head swings.
+        scene = Scene.Build();
+        scene.bunny.transform.rotation = Quaternion.AngleAxis(180, new Vector3(0, 1, 0));
+        scene.Inspector("Initialize");
+        for (int frame = 0; frame < 50; ++frame) {
+            Host.Play(1);
+            foreach (var p in scene.ear.particles) {
+                Assert.True(p.w.magnitude < 5, "spin " + p.w.magnitude);
+            }
+        }
     }
 
     [Fact]

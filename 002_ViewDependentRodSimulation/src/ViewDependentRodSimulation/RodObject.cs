@@ -169,7 +169,7 @@ public class RodObject : BaseObject {
 
             QuaternionEx horm = p.qp;
             QuaternionEx hor = p.q.inverse;
-            float s = QuaternionEx.DotProduct(horm, hor);
+            float s = QuaternionEx.DotProduct(horm, p.q);
             // q and -q are the same rotation; flipping to the same hemisphere keeps the delta on
             // the short arc so angle/dt is not near 2π.
             if (s < 0) {
