@@ -16,9 +16,8 @@ public class BigBuckBunnyBehavior : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		float offset = Time.time;
-		float angleInDegree = amplitude * Mathf.Sin(speed * offset);
-		Vector3 axis = new Vector3(1,0,0);
+		float angleInDegree = amplitude * Mathf.Sin(speed * Time.time);
+		Vector3 axis = Vector3.right;
 		
 		Quaternion rotationOffset = Quaternion.AngleAxis(angleInDegree, axis);
 		// Left-multiplying applies the swing in world space.

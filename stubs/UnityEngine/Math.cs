@@ -27,6 +27,7 @@ public struct Vector3 {
     }
 
     public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
+    public static Vector3 right { get { return new Vector3(1, 0, 0); } }
 
     public float this[int index] {
         get { return index == 0 ? x : index == 1 ? y : index == 2 ? z : throw new IndexOutOfRangeException(); }
