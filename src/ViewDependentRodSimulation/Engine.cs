@@ -27,8 +27,7 @@ namespace ViewDependentRodSimulation {
 			
 			if(switchOff){
 			GUILayout.Label ("View-Dependent Control: OFF",guiStyle);
-			bool tmp = GUILayout.Button("SWITCH", GUILayout.Width(120));
-			if(tmp){
+			if(GUILayout.Button("SWITCH", GUILayout.Width(120))){
 				switchOff=false;
 				
 			}
@@ -36,8 +35,7 @@ namespace ViewDependentRodSimulation {
 			}
 			else{
 				GUILayout.Label ("View-Dependent Control: ON",guiStyle);
-				bool tmp = GUILayout.Button("SWITCH", GUILayout.Width(120));
-			if(tmp){
+				if(GUILayout.Button("SWITCH", GUILayout.Width(120))){
 				switchOff=true;
 				
 			 }
@@ -61,7 +59,7 @@ namespace ViewDependentRodSimulation {
 			for( int i = 0 ; i < C ; i++)
 			{
 				Transform child = transform.GetChild(i);
-				var component = child.GetComponent(typeof(BaseObject)) as BaseObject;
+				var component = child.GetComponent<BaseObject>();
 				if( component != null ){
 					objects.Add(component);
 				}
