@@ -286,8 +286,7 @@ public class RodObject : BaseObject {
             // index.
             Matrix3x3 R = clusters[p.mainClusterIndex].R;
             QuaternionEx qR = QuaternionEx.QuaternionFromMatrix(R);
-            QuaternionEx delHg = qR * p.q0;
-            p.qp = delHg;
+            p.qp = qR * p.q0;
         }
     }
 

@@ -118,8 +118,7 @@ public class ViewDependentRodObject : SuppressedRodObject {
         Vector3 v = (targetCamera.transform.position - rootTransform.position).normalized;
         QuaternionEx horinv = QuaternionEx.Convert(rootTransform.rotation).inverse;
 
-        Vector3 v0 = horinv.RotateVector(v);
-        return v0;
+        return horinv.RotateVector(v);
     }
     #endregion
 }
